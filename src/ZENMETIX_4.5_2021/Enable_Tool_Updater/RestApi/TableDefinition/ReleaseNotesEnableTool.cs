@@ -1,0 +1,15 @@
+using Newtonsoft.Json;
+
+
+namespace RestApi.TableDefinition
+{
+    class ReleaseNotesEnableTool : RestApi.TableDefinition.ReleaseNotesClassDef
+    {
+
+        [PrimaryProperty(true)]
+        [JsonProperty("ET_Version")]
+        public string ETVersion { get; set; }
+
+    }
+
+}

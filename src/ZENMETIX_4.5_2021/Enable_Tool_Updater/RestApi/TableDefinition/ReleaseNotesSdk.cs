@@ -1,0 +1,15 @@
+using Newtonsoft.Json;
+
+
+namespace RestApi.TableDefinition
+{
+    class ReleaseNotesSdk : RestApi.TableDefinition.ReleaseNotesClassDef
+    {
+
+        [PrimaryProperty(true)]
+        [JsonProperty("SDK_Version")]
+        public string SdkVersion { get; set; }
+
+    }
+
+}

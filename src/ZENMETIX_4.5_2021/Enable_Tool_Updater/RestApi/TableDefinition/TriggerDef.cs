@@ -1,0 +1,8 @@
+using Newtonsoft.Json;
+
+namespace RestApi.TableDefinition
+{
+    class TriggerDef : RestApi.TableDefinition.ClassDef
+    {
+    }
+}
