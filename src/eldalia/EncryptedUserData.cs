@@ -569,7 +569,7 @@ namespace UserDataManagement
             try
             {
                 var fi = new FileInfo(_filename);
-                var fileName = fi.Name;
+                var fileName = fi.FullName;
 
                 var xmlDocument = CryptFunctions.DecryptXmlFile(fileName);
                 using (var reader = new XmlNodeReader(xmlDocument))
