@@ -26,7 +26,7 @@ namespace RestApi
         {
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
             client = new HttpClient();
-            client.BaseAddress = new Uri("https://api.vendor.example/enableApi/");
+            client.BaseAddress = new Uri(Environment.GetEnvironmentVariable("ENABLE_API_URL") ?? "https://api.vendor.example/enableApi/");
             jsonSerializationSettings.NullValueHandling = NullValueHandling.Ignore;
 
             client.DefaultRequestHeaders.Accept.Clear();
