@@ -259,7 +259,7 @@ namespace UserDataManagement
             // Win32_Processor
             // WMI query: "SELECT * FROM Win32_Processor" ProcessorID
             // https://msdn.microsoft.com/en-us/library/aa394373(v=vs.85).aspx
-            return GetFirstElementOfWmiPropertyValue("SELECT * FROM Win32_Processor", "processorID");
+            return GetFirstElementOfWmiPropertyValue("SELECT * FROM Win32_Processor", "ProcessorId");
         }
 
 
