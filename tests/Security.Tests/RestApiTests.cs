@@ -177,6 +177,11 @@ namespace Security.Tests
 
             Assert.Empty(RestHelperFunc.GetAssociatedUsersToFleetmanager(member, users, pools));
             Assert.Empty(RestHelperFunc.GetAssociatedLicensePoolsToFleetmanager(member, pools));
+
+            var managerWithoutPool = new SessionSetup { Dongle_ID = "fm9", ProjectCode = "P9", FleetName = "F", IsFleetManager = "1" };
+            users.Add(managerWithoutPool);
+            Assert.Equal(new[] { "fm9" }, RestHelperFunc.GetAssociatedUsersToFleetmanager(managerWithoutPool, users, pools).Select(user => user.Dongle_ID));
+            Assert.Empty(RestHelperFunc.GetAssociatedLicensePoolsToFleetmanager(managerWithoutPool, pools));
         }
 
         [Fact]

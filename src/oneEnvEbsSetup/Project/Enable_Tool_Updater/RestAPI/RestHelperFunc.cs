@@ -791,6 +791,7 @@ namespace RestApi
                 AssociatedUsers.AddRange(ListOfUsers.FindAll(item => item.ProjectCode.Equals(Fleetmanager.ProjectCode)));
 
                 AccessControl tmpAccessControl = AllLicensePools.Find(item => item.ProjectCode.Equals(Fleetmanager.ProjectCode));
+                if (tmpAccessControl == null) return AssociatedUsers;
 
                 string[] listOfAdditionalPrjCodesFM = tmpAccessControl.FleetManagerProjectCode.Split(',');
 
@@ -826,6 +827,7 @@ namespace RestApi
             {
 
                 AccessControl tmpAccessControl = AllLicensePools.Find(item => item.ProjectCode.Equals(Fleetmanager.ProjectCode));
+                if (tmpAccessControl == null) return AssociatedPools;
 
                 string[] listOfAdditionalPrjCodesFM = tmpAccessControl.FleetManagerProjectCode.Split(',');
 
