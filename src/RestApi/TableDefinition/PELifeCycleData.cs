@@ -3,7 +3,7 @@ using Newtonsoft.Json;
 
 namespace RestApi.TableDefinition
 {
-    class PELifeCycleData : RestApi.TableDefinition.LifeCycleInfoClassDef
+    class PELifeCycleData : LifeCycleInfoClassDef
     {
         [JsonProperty("APP_Disp_Total_Distance")]
         public string AppDispTotalDistance { get; set; }

@@ -2,7 +2,7 @@ using Newtonsoft.Json;
 
 namespace RestApi.TableDefinition
 {
-    class PEService : RestApi.TableDefinition.ServiceInfoClassDef
+    class PEService : ServiceInfoClassDef
     {
         [JsonProperty("SYS_INFO_MEM_Num_Rotor_Incr_Total")]
         public string SysInfoMemNumRotorIncrTotal { get; set; }

@@ -3,7 +3,7 @@ using Newtonsoft.Json;
 
 namespace RestApi.TableDefinition
 {
-    class ReleaseNotesEnableTool : RestApi.TableDefinition.ReleaseNotesClassDef
+    class ReleaseNotesEnableTool : ReleaseNotesClassDef
     {
 
         [PrimaryProperty(true)]

@@ -3,7 +3,7 @@ using Newtonsoft.Json;
 
 namespace RestApi.TableDefinition
 {
-    class ReleaseNotesSdk : RestApi.TableDefinition.ReleaseNotesClassDef
+    class ReleaseNotesSdk : ReleaseNotesClassDef
     {
 
         [PrimaryProperty(true)]

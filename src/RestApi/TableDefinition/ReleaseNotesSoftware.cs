@@ -3,7 +3,7 @@ using Newtonsoft.Json;
 
 namespace RestApi.TableDefinition
 {
-    class ReleaseNotesSoftware : RestApi.TableDefinition.ReleaseNotesClassDef
+    class ReleaseNotesSoftware : ReleaseNotesClassDef
     {
 
         [PrimaryProperty(true)]

@@ -3,7 +3,7 @@ using Newtonsoft.Json;
 
 namespace RestApi.TableDefinition
 {
-    class SDKBuilds : RestApi.TableDefinition.ClassDef
+    class SDKBuilds : ClassDef
     {
 
         [JsonProperty("uniqueBuildNumber")]

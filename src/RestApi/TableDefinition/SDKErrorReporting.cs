@@ -2,7 +2,7 @@ using Newtonsoft.Json;
 
 namespace RestApi.TableDefinition
 {
-    class SDKErrorReporting : RestApi.TableDefinition.ClassDef
+    class SDKErrorReporting : ClassDef
     {
 
         [JsonProperty("sequentialNumber")]

@@ -2,7 +2,7 @@ using Newtonsoft.Json;
 
 namespace RestApi.TableDefinition
 {
-    class ServiceInfoClassDef : RestApi.TableDefinition.ClassDef
+    class ServiceInfoClassDef : ClassDef
     {
         [PrimaryProperty(true)]
         [JsonProperty("HW_ID")]

@@ -2,7 +2,7 @@ using Newtonsoft.Json;
 
 namespace RestApi.TableDefinition
 {
-    class TriggerDef : RestApi.TableDefinition.ClassDef
+    class TriggerDef : ClassDef
     {
     }
 }

@@ -2,7 +2,7 @@ using Newtonsoft.Json;
 
 namespace RestApi.TableDefinition
 {
-    class Users : RestApi.TableDefinition.ClassDef
+    class Users : ClassDef
     {
 
         [JsonProperty("LOGIN_USERNAME")]
