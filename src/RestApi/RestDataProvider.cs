@@ -391,8 +391,7 @@ namespace RestApi
             path = Uri.EscapeUriString(path);
 
             //content-type: text/plain
-            string cache = cachePath;
-            HttpContent content = new StringContent(cache);
+            HttpContent content = new StringContent(cachePath);
             content.Headers.Remove("Content-Type");
             content.Headers.Add("Content-Type", "text/plain");
 

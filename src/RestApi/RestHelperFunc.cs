@@ -843,8 +843,6 @@ namespace RestApi
                             AssociatedPools.Add(tmpAccessControlAdditional);
                         }
                     }
-
-                    tmpAccessControlAdditional = null;
                 }
 
             }

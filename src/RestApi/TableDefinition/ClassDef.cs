@@ -81,8 +81,6 @@ namespace RestApi.TableDefinition
                 {
                     if (attributes.IsPrimaryAttribute == true)
                     {
-                        JsonPropertyAttribute jsonAttributes = (JsonPropertyAttribute)Attribute.GetCustomAttribute(property, typeof(JsonPropertyAttribute));
-
                         foundNumberOfProperties++;
                         valueOfPrimaryProperty = (string)property.GetValue(this);
                     }
