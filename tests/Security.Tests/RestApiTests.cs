@@ -8,7 +8,7 @@ using RestApi;
 using RestApi.TableDefinition;
 using Xunit;
 
-#pragma warning disable CS0618 // the obsolete dongle id calls are jobs too
+#pragma warning disable CS0618 // the obsolete dongle id calls are tested too
 
 namespace Security.Tests
 {
