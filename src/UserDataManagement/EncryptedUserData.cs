@@ -40,6 +40,7 @@ namespace UserDataManagement
                 if (propertyValue.Split(';').Length == 1)
                 {
                     Set(propertyName, propertyValue);
+                    RemoveMultiValueInDbHelperFunction(propertyName, 0);
                 }
                 else
                 {
@@ -81,6 +82,27 @@ namespace UserDataManagement
             for (index = 0; index < values.Length; index++)
             {
                 Set(keyName + index, values[index]);
+            }
+            RemoveMultiValueInDbHelperFunction(keyName, values.Length);
+        }
+
+        private static void RemoveMultiValueInDbHelperFunction(string keyName, int firstIndex)
+        {
+            lock (_lockobj)
+            {
+                for (var index = firstIndex; ; index++)
+                {
+                    var name = keyName + index;
+                    if (!name.Contains("Dongle_ID"))
+                    {
+                        name = name.First().ToString().ToLower() + name.Substring(1);
+                    }
+                    var entryName = CryptFunctions.EncryptText(name, InitVectorBytes, Keysize);
+                    if (_entries.RemoveAll(entry => entry.Key.Equals(entryName)) == 0)
+                    {
+                        return; // no more list entries
+                    }
+                }
             }
         }
 
@@ -589,7 +611,7 @@ namespace UserDataManagement
                             }
                         else
                             {   // list or enum entry
-                                var i = 1;
+                                var i = 0;
                                 foreach (var xElement1 in elements)
                                 {
                                     name = xElement.Name.ToString() + xElement1.Name.ToString();

@@ -25,12 +25,12 @@ namespace UserDataManagement
             var resultvalue = "";
             try
             {
-                var wmiObjectSearcher = new ManagementObjectSearcher(objectSearcherString);
-                var collection = wmiObjectSearcher.Get();
+                using var wmiObjectSearcher = new ManagementObjectSearcher(objectSearcherString);
+                using var collection = wmiObjectSearcher.Get();
 
                 foreach (var o in collection)
                 {
-                    var wmiObj = (ManagementObject)o;
+                    using var wmiObj = (ManagementObject)o;
                     var propertyCollection = wmiObj.Properties;
                     foreach (var property in propertyCollection)
                     {
@@ -158,15 +158,15 @@ namespace UserDataManagement
             var resultvalue = "";
             try
             {
-                var x64SubKeyRegistryKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine,
+                using var x64SubKeyRegistryKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine,
                                                                    RegistryView.Registry64);
-                var x64Cryptography = x64SubKeyRegistryKey.OpenSubKey("SOFTWARE\\Microsoft\\Cryptography",
+                using var x64Cryptography = x64SubKeyRegistryKey.OpenSubKey("SOFTWARE\\Microsoft\\Cryptography",
                                                                       RegistryKeyPermissionCheck.ReadSubTree);
                 var x64Guid = x64Cryptography.GetValue("MachineGuid", "default");
 
-                var x32SubKeyRegistryKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine,
+                using var x32SubKeyRegistryKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine,
                                                                    RegistryView.Registry32);
-                var x32Cryptography = x32SubKeyRegistryKey.OpenSubKey("SOFTWARE\\Microsoft\\Cryptography",
+                using var x32Cryptography = x32SubKeyRegistryKey.OpenSubKey("SOFTWARE\\Microsoft\\Cryptography",
                                                                       RegistryKeyPermissionCheck.ReadSubTree);
                 var x32Guid = x32Cryptography.GetValue("MachineGuid", "default");
 
@@ -344,11 +344,12 @@ namespace UserDataManagement
         private static string GetMatchedDriveLetterWithSerial(string driveLetter)
         {
             // WMI object query
-            var wmiObject = new ManagementObjectSearcher("SELECT * FROM Win32_LogicalDiskToPartition");
-            var collection1 = wmiObject.Get();
+            using var wmiObject = new ManagementObjectSearcher("SELECT * FROM Win32_LogicalDiskToPartition");
+            using var collection1 = wmiObject.Get();
 
             foreach (ManagementObject o in collection1)
             {
+                using var partitionObject = o;
                 string[] inArray = null;
                 var deviceId = GetValueInQuotes(o["Dependent"].ToString());
                 inArray = GetValueInQuotes(o["Antecedent"].ToString()).Split(',');
@@ -356,10 +357,11 @@ namespace UserDataManagement
                 if (deviceId != driveLetter)
                     continue;
 
-                var wmiObjSearcher = new ManagementObjectSearcher("SELECT * FROM Win32_DiskDrive");
-                var collection2 = wmiObjSearcher.Get();
+                using var wmiObjSearcher = new ManagementObjectSearcher("SELECT * FROM Win32_DiskDrive");
+                using var collection2 = wmiObjSearcher.Get();
                 foreach (ManagementObject o1 in collection2)
                 {
+                    using var diskObject = o1;
                     if ((o1["Name"].ToString() == (@"\\.\PHYSICALDRIVE" + diskNumber)) &
                         (o1["InterfaceType"].ToString() == "USB"))
                     {

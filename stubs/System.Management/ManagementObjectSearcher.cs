@@ -1,7 +1,7 @@
 // Stand-in for Windows' WMI (System.Management), which Mono does not implement: only what HostSystemInfo calls.
 // "SELECT * FROM <Class>" is answered with the instances of that class in the JSON file named by the environment
 // variable WMI_REPOSITORY, e.g. {"Win32_ComputerSystemProduct":[{"UUID":"..."}]}; a class the file lacks, or no
-// file, has no instances. wmi-repository.json beside this file is a sample.
+// file, has no instances. wmi-repository.json beside this file is a sample. Nothing native is held, so Dispose has nothing to release.
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
@@ -11,7 +11,7 @@ using Newtonsoft.Json.Linq;
 
 namespace System.Management
 {
-    public class ManagementObjectSearcher
+    public class ManagementObjectSearcher : IDisposable
     {
         private readonly string query;
 
@@ -30,9 +30,13 @@ namespace System.Management
             return new ManagementObjectCollection((instances ?? new JArray()).OfType<JObject>()
                 .Select(instance => new ManagementObject(instance)).ToList());
         }
+
+        public void Dispose()
+        {
+        }
     }
 
-    public class ManagementObjectCollection : IEnumerable
+    public class ManagementObjectCollection : IEnumerable, IDisposable
     {
         private readonly List<ManagementObject> objects;
 
@@ -45,9 +49,13 @@ namespace System.Management
         {
             return objects.GetEnumerator();
         }
+
+        public void Dispose()
+        {
+        }
     }
 
-    public class ManagementObject
+    public class ManagementObject : IDisposable
     {
         internal ManagementObject(JObject instance)
         {
@@ -58,6 +66,10 @@ namespace System.Management
         public PropertyDataCollection Properties { get; }
 
         public object this[string propertyName] => Properties.FirstOrDefault(property => property.Name == propertyName)?.Value;
+
+        public void Dispose()
+        {
+        }
     }
 
     public class PropertyDataCollection : IEnumerable<PropertyData>

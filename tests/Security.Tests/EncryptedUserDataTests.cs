@@ -58,6 +58,18 @@ namespace Security.Tests
             Assert.Equal("2030-01-31", loaded.LicenseValidUntil);
             Assert.Equal("3-OEM1-CL1-P1;1-OEM2-CL2-P2;2-OEM3-CL3-P3", loaded.ProjectPermission);
             Assert.Null(loaded.UserPhone);
+
+            // a list saved again with fewer items, then as a single value, keeps no stale items
+            EncryptedUserData.SetSessionSetup(new SessionSetup { ProjectPermission = "1-OEM2-CL2-P2;2-OEM3-CL3-P3" });
+            Assert.Equal("1-OEM2-CL2-P2;2-OEM3-CL3-P3", EncryptedUserData.GetSessionSetup().ProjectPermission);
+            EncryptedUserData.SetSessionSetup(new SessionSetup { ProjectPermission = "2-OEM3-CL3-P3" });
+            Assert.Equal("2-OEM3-CL3-P3", EncryptedUserData.GetSessionSetup().ProjectPermission);
+
+            // an element with child elements is stored with the count of its children
+            CryptoModule.CryptFunctions.EncryptPFileFromString("<sessionSetup><fleets><a>F1</a><b>F2</b></fleets></sessionSetup>", path);
+            Assert.True(EncryptedUserData.LoadFromFile(path));
+            Assert.Equal("F2", EncryptedUserData.GetString("fleetsb"));
+            Assert.Equal("2 elements in list", EncryptedUserData.GetString("fleets"));
         }
 
         [Fact]
