@@ -104,8 +104,8 @@ namespace RestApi
             paths.TryGetValue(typeof(T), out string path);
             if (keyName == null || keyName.Equals("") || keyValue == null || keyValue.Equals("")) throw new ArgumentException("keyName or keyValue must be set!");
             StringBuilder url = new StringBuilder(path);
-            url.AppendFormat("?keyName={0}&keyValue={1}", keyName, keyValue);
-            string escapedPath = Uri.EscapeUriString(url.ToString());
+            url.AppendFormat("?keyName={0}&keyValue={1}", Uri.EscapeDataString(keyName), Uri.EscapeDataString(keyValue));
+            string escapedPath = url.ToString();
             HttpContent content = new StringContent(JsonConvert.SerializeObject(value, jsonSerializationSettings));
             HttpResponseMessage response = client.PutAsync(escapedPath, content).Result;
             if (response.StatusCode == HttpStatusCode.OK)
@@ -216,8 +216,8 @@ namespace RestApi
             if (keyName == null || keyName.Equals("") || keyValue == null || keyValue.Equals("")) return default(T);
 
             StringBuilder url = new StringBuilder(path);
-            url.AppendFormat("?keyName={0}&keyValue={1}", keyName, keyValue);
-            string escapedPath = Uri.EscapeUriString(url.ToString());
+            url.AppendFormat("?keyName={0}&keyValue={1}", Uri.EscapeDataString(keyName), Uri.EscapeDataString(keyValue));
+            string escapedPath = url.ToString();
             HttpResponseMessage response = client.GetAsync(escapedPath).Result;
             if (response.StatusCode == HttpStatusCode.OK) ret = JsonConvert.DeserializeObject<T>(response.Content.ReadAsStringAsync().Result);
             else throw new Exception("REST API invalid response: " + response.StatusCode.ToString());

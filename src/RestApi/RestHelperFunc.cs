@@ -622,9 +622,9 @@ namespace RestApi
                         if (property.GetValue(item) != null)
                         {
                             string rowValue = property.GetValue(item).ToString();
-                            if (rowValue.Contains(';'))         // " used to differentiate where to split the couloumn
+                            if (rowValue.IndexOfAny(new[] { ';', '"', '\r', '\n' }) >= 0)         // " used to differentiate where to split the couloumn
                             {
-                                viewsRowString = viewsRowString + delimiter + rowValue + delimiter;
+                                viewsRowString = viewsRowString + delimiter + rowValue.Replace(delimiter, delimiter + delimiter) + delimiter;
                             }
                             else
                             {

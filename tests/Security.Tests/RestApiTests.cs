@@ -48,6 +48,12 @@ namespace Security.Tests
             var updated = Client.GetFromDatabase<BuildIndex>(id);
             Assert.Equal("Beta", updated.ProjectName);
             Assert.Equal("C1", updated.ClientName);
+
+            var keyWithSigns = NewId() + "&x=1+2";
+            Assert.True(Client.Post(new BuildIndex { BuildID = keyWithSigns, ProjectName = "Gamma" }));
+            Assert.Equal("Gamma", Client.Get<BuildIndex>("Build_ID", keyWithSigns).ProjectName);
+            Assert.True(Client.Update(new BuildIndex { BuildID = keyWithSigns, ProjectName = "Delta" }));
+            Assert.Equal("Delta", Client.GetFromDatabase<BuildIndex>(keyWithSigns).ProjectName);
         }
 
         [Fact]
@@ -133,13 +139,18 @@ namespace Security.Tests
         [Fact]
         public void RowsAreExportedToCsv()
         {
-            var rows = new List<ReleaseNotesEnableTool> { new ReleaseNotesEnableTool { ETVersion = "1.0", EN = "a;b" } };
+            var rows = new List<ReleaseNotesEnableTool>
+            {
+                new ReleaseNotesEnableTool { ETVersion = "1.0", EN = "a;b" },
+                new ReleaseNotesEnableTool { ETVersion = "2.0", EN = "say \"hi\"\nbye" }
+            };
             Assert.True(RestHelperFunc.StoreToCsvFile(rows, folder, "notes"));
 
             var lines = File.ReadAllLines(Path.Combine(folder, "notes.csv"));
             Assert.Equal(new[] { "ET_Version", "de", "en", "es", "fr", "releaseDate" }, lines[0].Trim().Split(';').OrderBy(name => name, StringComparer.Ordinal));
             var values = lines[1].Replace("\"a;b\"", "A_B").Trim().Split(';');
             Assert.Equal(new[] { "1.0", "A_B", "NULL", "NULL", "NULL", "NULL" }, values.OrderBy(value => value, StringComparer.Ordinal));
+            Assert.Contains("\"say \"\"hi\"\"\nbye\"", File.ReadAllText(Path.Combine(folder, "notes.csv")));
         }
 
         [Fact]
